@@ -865,4 +865,13 @@ namespace CSNET
         }
     }
 
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.Run(new Form1());
+        }
+    }
 }

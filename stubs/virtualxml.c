@@ -1,0 +1,592 @@
+/*
+ * Stand-in for the native CFDI 4.0 library VirtualXML and for the PAC that stamps behind it,
+ * which can't be had here. Built into libVirtualXML.so beside CSNET.exe (stubs.targets).
+ *
+ * It builds the document as an XML tree from the calls, seals it with the taxpayer's CSD
+ * (RSA SHA-256 over the cadena original), stamps it as a stand-in PAC with its own certificate
+ * and key (pac.cer and pac.pem in the working folder), records the stamped document in
+ * cfdi.txt and writes the XML. Strings come and go as UTF-16; an empty one means "absent".
+ */
+#include <stdarg.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <time.h>
+#include <openssl/evp.h>
+#include <openssl/pem.h>
+#include <openssl/rand.h>
+#include <openssl/x509.h>
+
+typedef const unsigned short *W;
+
+typedef struct Node {
+    char *name;
+    int rank; /* place among its siblings: lower first, equal ranks in the order added */
+    int n;
+    char **key, **val;
+    struct Node *kid, *next;
+} Node;
+
+typedef struct {
+    Node *root;
+    char *log, *pacUser;
+    char *slot[22];
+    unsigned short *wslot[22];
+} Doc;
+
+/* ---- strings ---- */
+
+static char *u8(W s)
+{
+    size_t n = 0;
+    while (s && s[n])
+        n++;
+    char *o = malloc(n * 3 + 1), *p = o;
+    for (size_t i = 0; i < n; i++) {
+        unsigned c = s[i];
+        if (c >= 0xD800 && c < 0xDC00 && i + 1 < n)
+            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
+        if (c < 0x80)
+            *p++ = c;
+        else if (c < 0x800)
+            *p++ = 0xC0 | c >> 6, *p++ = 0x80 | (c & 63);
+        else if (c < 0x10000)
+            *p++ = 0xE0 | c >> 12, *p++ = 0x80 | (c >> 6 & 63), *p++ = 0x80 | (c & 63);
+        else
+            *p++ = 0xF0 | c >> 18, *p++ = 0x80 | (c >> 12 & 63), *p++ = 0x80 | (c >> 6 & 63), *p++ = 0x80 | (c & 63);
+    }
+    *p = 0;
+    return o;
+}
+
+static unsigned short *u16(const char *s)
+{
+    unsigned short *o = malloc((strlen(s) + 1) * 2), *p = o;
+    const unsigned char *q = (const unsigned char *)s;
+    while (*q) {
+        unsigned c = *q++;
+        int more = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
+        if (more)
+            c &= 0x3F >> more;
+        while (more-- && *q)
+            c = c << 6 | (*q++ & 63);
+        if (c >= 0x10000)
+            c -= 0x10000, *p++ = 0xD800 | c >> 10, *p++ = 0xDC00 | (c & 0x3FF);
+        else
+            *p++ = c;
+    }
+    *p = 0;
+    return o;
+}
+
+/* UTF-8 copy of a call's argument; the last 32 stay valid */
+static const char *arg(W s)
+{
+    static char *ring[32];
+    static int i;
+    free(ring[i]);
+    ring[i] = u8(s);
+    const char *r = ring[i];
+    i = (i + 1) % 32;
+    return r;
+}
+
+static char *now(char *buf)
+{
+    time_t t = time(NULL);
+    strftime(buf, 20, "%Y-%m-%dT%H:%M:%S", localtime(&t));
+    return buf;
+}
+
+static void logline(const char *path, const char *fmt, ...)
+{
+    FILE *f = path && *path ? fopen(path, "a") : NULL;
+    if (!f)
+        return;
+    char t[20];
+    va_list a;
+    va_start(a, fmt);
+    fprintf(f, "%s ", now(t));
+    vfprintf(f, fmt, a);
+    fputc('\n', f);
+    va_end(a);
+    fclose(f);
+}
+
+/* ---- the element tree ---- */
+
+static Node *add(Node *parent, const char *name, int rank)
+{
+    if (!parent)
+        return NULL;
+    Node *n = calloc(1, sizeof *n), **p = &parent->kid;
+    n->name = strdup(name);
+    n->rank = rank;
+    while (*p && (*p)->rank <= rank)
+        p = &(*p)->next;
+    n->next = *p;
+    *p = n;
+    return n;
+}
+
+/* the last child of that name, or NULL */
+static Node *kid(Node *parent, const char *name)
+{
+    Node *found = NULL;
+    for (Node *k = parent ? parent->kid : NULL; k; k = k->next)
+        if (!strcmp(k->name, name))
+            found = k;
+    return found;
+}
+
+static Node *one(Node *parent, const char *name, int rank)
+{
+    Node *k = kid(parent, name);
+    return k ? k : add(parent, name, rank);
+}
+
+static void set(Node *n, const char *key, const char *val)
+{
+    for (int i = 0; i < n->n; i++)
+        if (!strcmp(n->key[i], key)) {
+            free(n->val[i]);
+            n->val[i] = strdup(val);
+            return;
+        }
+    n->key = realloc(n->key, (n->n + 1) * sizeof *n->key);
+    n->val = realloc(n->val, (n->n + 1) * sizeof *n->val);
+    n->key[n->n] = strdup(key);
+    n->val[n->n++] = strdup(val);
+}
+
+static const char *get(Node *n, const char *key)
+{
+    for (int i = 0; n && i < n->n; i++)
+        if (!strcmp(n->key[i], key))
+            return n->val[i];
+    return "";
+}
+
+/* Sets the attributes named in the space-separated list from vals, leaving out empty values. */
+static void attrs(Node *n, const char *names, W *vals)
+{
+    char name[64];
+    for (const char *p = names; n && *p; vals++) {
+        size_t len = strcspn(p, " ");
+        memcpy(name, p, len);
+        name[len] = 0;
+        p += len + (p[len] == ' ');
+        if (*vals && **vals)
+            set(n, name, arg(*vals));
+    }
+}
+
+static Node *el(Node *parent, const char *name, int rank, const char *names, W *vals)
+{
+    Node *n = add(parent, name, rank);
+    attrs(n, names, vals);
+    return n;
+}
+
+/* A child element that is made only when one of its values is given */
+static Node *opt(Node *parent, const char *name, int rank, const char *names, W *vals)
+{
+    int count = 1;
+    for (const char *p = names; *p; p++)
+        count += *p == ' ';
+    for (int i = 0; i < count; i++)
+        if (vals[i] && *vals[i])
+            return el(parent, name, rank, names, vals);
+    return NULL;
+}
+
+static void drop(Node *n)
+{
+    while (n) {
+        Node *next = n->next;
+        drop(n->kid);
+        for (int i = 0; i < n->n; i++)
+            free(n->key[i]), free(n->val[i]);
+        free(n->key), free(n->val), free(n->name), free(n);
+        n = next;
+    }
+}
+
+static const char *spaces[][2] = {
+    {"cfdi", "http://www.sat.gob.mx/cfd/4"},
+    {"nomina12", "http://www.sat.gob.mx/nomina12"},
+    {"pago20", "http://www.sat.gob.mx/Pagos20"},
+    {"cartaporte20", "http://www.sat.gob.mx/CartaPorte20"},
+    {"tfd", "http://www.sat.gob.mx/TimbreFiscalDigital"},
+};
+
+static int uses(Node *n, const char *prefix)
+{
+    size_t len = strlen(prefix);
+    for (; n; n = n->next)
+        if ((!strncmp(n->name, prefix, len) && n->name[len] == ':') || uses(n->kid, prefix))
+            return 1;
+    return 0;
+}
+
+static void escaped(FILE *f, const char *s)
+{
+    for (; *s; s++)
+        switch (*s) {
+        case '&': fputs("&amp;", f); break;
+        case '<': fputs("&lt;", f); break;
+        case '>': fputs("&gt;", f); break;
+        case '"': fputs("&quot;", f); break;
+        default: fputc(*s, f);
+        }
+}
+
+static void write_node(FILE *f, Node *n, int depth)
+{
+    fprintf(f, "%*s<%s", depth * 2, "", n->name);
+    for (size_t i = 0; !depth && i < sizeof spaces / sizeof *spaces; i++)
+        if (uses(n, spaces[i][0]))
+            fprintf(f, " xmlns:%s=\"%s\"", spaces[i][0], spaces[i][1]);
+    for (int i = 0; i < n->n; i++) {
+        fprintf(f, " %s=\"", n->key[i]);
+        escaped(f, n->val[i]);
+        fputc('"', f);
+    }
+    if (!n->kid) {
+        fputs("/>\n", f);
+        return;
+    }
+    fputs(">\n", f);
+    for (Node *k = n->kid; k; k = k->next)
+        write_node(f, k, depth + 1);
+    fprintf(f, "%*s</%s>\n", depth * 2, "", n->name);
+}
+
+/* The values of all attributes present, in document order, Sello and Certificado left out */
+static void cadena(FILE *f, Node *n)
+{
+    for (; n; n = n->next) {
+        for (int i = 0; i < n->n; i++)
+            if (strcmp(n->key[i], "Sello") && strcmp(n->key[i], "Certificado"))
+                fprintf(f, "|%s", n->val[i]);
+        cadena(f, n->kid);
+    }
+}
+
+/* ---- certificates and signatures ---- */
+
+static char *b64(const unsigned char *p, int n)
+{
+    char *o = malloc(4 * ((n + 2) / 3) + 1);
+    EVP_EncodeBlock((unsigned char *)o, p, n);
+    return o;
+}
+
+static char *sign(EVP_PKEY *k, const char *s)
+{
+    EVP_MD_CTX *c = EVP_MD_CTX_new();
+    unsigned char sig[1024];
+    size_t n = sizeof sig;
+    char *o = NULL;
+    if (EVP_DigestSignInit(c, NULL, EVP_sha256(), NULL, k) == 1
+        && EVP_DigestSign(c, sig, &n, (const unsigned char *)s, strlen(s)) == 1)
+        o = b64(sig, n);
+    EVP_MD_CTX_free(c);
+    return o;
+}
+
+/* The NoCertificado: the digits that the certificate's serial encodes */
+static void serial(X509 *x, char *out)
+{
+    BIGNUM *bn = ASN1_INTEGER_to_BN(X509_get0_serialNumber(x), NULL);
+    int n = BN_num_bytes(bn) < 64 ? BN_bn2bin(bn, (unsigned char *)out) : 0;
+    out[n] = 0;
+    BN_free(bn);
+}
+
+static void subject(X509 *x, int nid, char *out)
+{
+    if (X509_NAME_get_text_by_NID(X509_get_subject_name(x), nid, out, 256) < 0)
+        *out = 0;
+}
+
+static void validity(const ASN1_TIME *t, char *out)
+{
+    struct tm tm;
+    if (ASN1_TIME_to_tm(t, &tm) == 1)
+        strftime(out, 20, "%Y-%m-%dT%H:%M:%S", &tm);
+    else
+        *out = 0;
+}
+
+/* Loads a CSD (DER certificate, encrypted PKCS#8 DER key) and checks that the two are a pair.
+   Returns NULL, or the error's name with what failed in msg. */
+static const char *load_csd(const char *cer, const char *key, const char *pass, X509 **x, EVP_PKEY **k, char *msg)
+{
+    BIO *b = BIO_new_file(cer, "rb");
+    *x = b ? d2i_X509_bio(b, NULL) : NULL;
+    BIO_free(b);
+    *k = NULL;
+    if (!*x)
+        return snprintf(msg, 600, "No se pudo leer el certificado '%s'", cer), "ErrorCertificado";
+    b = BIO_new_file(key, "rb");
+    if (!b)
+        return snprintf(msg, 600, "No se encontro la llave privada '%s'", key), "ErrorLlavePrivada";
+    *k = d2i_PKCS8PrivateKey_bio(b, NULL, NULL, (void *)pass);
+    BIO_free(b);
+    if (!*k)
+        return snprintf(msg, 600, "No se pudo abrir la llave privada '%s': la contrasena es incorrecta o el archivo no es una llave cifrada", key), "ErrorContrasena";
+    if (X509_check_private_key(*x, *k) != 1)
+        return snprintf(msg, 600, "El certificado '%s' y la llave privada '%s' no son pareja", cer, key), "ErrorParCSD";
+    return NULL;
+}
+
+/* ---- the document ---- */
+
+static Node *complemento(Doc *d) { return one(d->root, "cfdi:Complemento", 7); }
+
+static void slot(Doc *d, int i, const char *s)
+{
+    free(d->slot[i]);
+    d->slot[i] = strdup(s ? s : "");
+}
+
+Doc *VirtualXML_NewWithLog(W version, W logFile)
+{
+    Doc *d = calloc(1, sizeof *d);
+    d->root = calloc(1, sizeof *d->root);
+    d->root->name = strdup("cfdi:Comprobante");
+    attrs(d->root, "Version", &version);
+    d->log = u8(logFile);
+    d->pacUser = strdup("");
+    for (int i = 1; i <= 21; i++)
+        slot(d, i, "");
+    logline(d->log, "Nuevo comprobante, version %s", get(d->root, "Version"));
+    return d;
+}
+
+void VirtualXML_SetVirtualPACInfo(Doc *d, W user, W password)
+{
+    free(d->pacUser);
+    d->pacUser = u8(user);
+}
+
+void VirtualXML_SetComprobanteInfo_cfdi40(Doc *d, W Serie, W Folio, W Fecha, W FormaPago, W CondicionesDePago,
+    W SubTotal, W Descuento, W Moneda, W TipoCambio, W Total, W TipoDeComprobante, W MetodoPago, W LugarExpedicion,
+    W Confirmacion, W Exportacion)
+{
+    W v[] = {Serie, Folio, Fecha, FormaPago, CondicionesDePago, SubTotal, Descuento, Moneda, TipoCambio, Total,
+        TipoDeComprobante, MetodoPago, LugarExpedicion, Confirmacion, Exportacion};
+    attrs(d->root, "Serie Folio Fecha FormaPago CondicionesDePago SubTotal Descuento Moneda TipoCambio Total "
+        "TipoDeComprobante MetodoPago LugarExpedicion Confirmacion Exportacion", v);
+}
+
+void VirtualXML_SetInformacionGlobal_cfdi40(Doc *d, W Periodicidad, W Meses, W Anio)
+{
+    W v[] = {Periodicidad, Meses, Anio};
+    attrs(one(d->root, "cfdi:InformacionGlobal", 1), "Periodicidad Meses Año", v);
+}
+
+void VirtualXML_AddCfdiRelacionados_cfdi40(Doc *d, W TipoRelacion, W u1, W u2, W u3, W u4, W u5, W u6, W u7,
+    W u8_, W u9, W u10)
+{
+    W v[] = {u1, u2, u3, u4, u5, u6, u7, u8_, u9, u10};
+    Node *g = el(d->root, "cfdi:CfdiRelacionados", 2, "TipoRelacion", &TipoRelacion);
+    for (int i = 0; i < 10; i++)
+        opt(g, "cfdi:CfdiRelacionado", 0, "UUID", v + i);
+}
+
+void VirtualXML_AddCfdiRelacionado_cfdi40(Doc *d, W UUID)
+{
+    opt(one(d->root, "cfdi:CfdiRelacionados", 2), "cfdi:CfdiRelacionado", 0, "UUID", &UUID);
+}
+
+void VirtualXML_SetEmisorInfo_cfdi40(Doc *d, W Rfc, W Nombre, W RegimenFiscal, W FacAtrAdquirente)
+{
+    W v[] = {Rfc, Nombre, RegimenFiscal, FacAtrAdquirente};
+    attrs(one(d->root, "cfdi:Emisor", 3), "Rfc Nombre RegimenFiscal FacAtrAdquirente", v);
+}
+
+void VirtualXML_SetReceptorInfo_cfdi40(Doc *d, W Rfc, W Nombre, W ResidenciaFiscal, W NumRegIdTrib, W UsoCFDI,
+    W DomicilioFiscalReceptor, W RegimenFiscalReceptor)
+{
+    W v[] = {Rfc, Nombre, ResidenciaFiscal, NumRegIdTrib, UsoCFDI, DomicilioFiscalReceptor, RegimenFiscalReceptor};
+    attrs(one(d->root, "cfdi:Receptor", 4),
+        "Rfc Nombre ResidenciaFiscal NumRegIdTrib UsoCFDI DomicilioFiscalReceptor RegimenFiscalReceptor", v);
+}
+
+void VirtualXML_AddConcepto_cfdi40(Doc *d, W ClaveProdServ, W NoIdentificacion, W Cantidad, W ClaveUnidad, W Unidad,
+    W Descripcion, W ValorUnitario, W Importe, W Descuento, W ObjetoImp)
+{
+    W v[] = {ClaveProdServ, NoIdentificacion, Cantidad, ClaveUnidad, Unidad, Descripcion, ValorUnitario, Importe,
+        Descuento, ObjetoImp};
+    el(one(d->root, "cfdi:Conceptos", 5), "cfdi:Concepto", 0, "ClaveProdServ NoIdentificacion Cantidad ClaveUnidad "
+        "Unidad Descripcion ValorUnitario Importe Descuento ObjetoImp", v);
+}
+
+/* A tax of the last concepto: Traslados come before Retenciones */
+static void concepto_tax(Doc *d, const char *group, int rank, const char *name, W *v)
+{
+    Node *c = kid(kid(d->root, "cfdi:Conceptos"), "cfdi:Concepto");
+    el(one(one(c, "cfdi:Impuestos", 1), group, rank), name, 0, "Base Impuesto TipoFactor TasaOCuota Importe", v);
+}
+
+void VirtualXML_AddConceptoTraslado_cfdi40(Doc *d, W Base, W Impuesto, W TipoFactor, W TasaOCuota, W Importe)
+{
+    W v[] = {Base, Impuesto, TipoFactor, TasaOCuota, Importe};
+    concepto_tax(d, "cfdi:Traslados", 1, "cfdi:Traslado", v);
+}
+
+void VirtualXML_AddConceptoRetencion_cfdi40(Doc *d, W Base, W Impuesto, W TipoFactor, W TasaOCuota, W Importe)
+{
+    W v[] = {Base, Impuesto, TipoFactor, TasaOCuota, Importe};
+    concepto_tax(d, "cfdi:Retenciones", 2, "cfdi:Retencion", v);
+}
+
+/* The document's Impuestos: Retenciones come before Traslados */
+void VirtualXML_SetImpuestosInfo_cfdi40(Doc *d, W TotalImpuestosTrasladados, W TotalImpuestosRetenidos)
+{
+    W v[] = {TotalImpuestosTrasladados, TotalImpuestosRetenidos};
+    attrs(one(d->root, "cfdi:Impuestos", 6), "TotalImpuestosTrasladados TotalImpuestosRetenidos", v);
+}
+
+void VirtualXML_AddRetencion_cfdi40(Doc *d, W Impuesto, W Importe)
+{
+    W v[] = {Impuesto, Importe};
+    el(one(one(d->root, "cfdi:Impuestos", 6), "cfdi:Retenciones", 1), "cfdi:Retencion", 0, "Impuesto Importe", v);
+}
+
+void VirtualXML_AddTraslado_cfdi40(Doc *d, W Impuesto, W TipoFactor, W TasaOCuota, W Importe, W Base)
+{
+    W v[] = {Impuesto, TipoFactor, TasaOCuota, Importe, Base};
+    el(one(one(d->root, "cfdi:Impuestos", 6), "cfdi:Traslados", 2), "cfdi:Traslado", 0,
+        "Impuesto TipoFactor TasaOCuota Importe Base", v);
+}
+
+static int fail(Doc *d, const char *name, const char *msg)
+{
+    slot(d, 1, name);
+    slot(d, 2, msg);
+    logline(d->log, "%s: %s", name, msg);
+    return 1;
+}
+
+/* Fills in Fecha, NoCertificado and Certificado, seals the document with the CSD, has the
+   stand-in PAC stamp it, writes the XML and records the document in cfdi.txt. */
+int VirtualXML_ProcesaDocumento(Doc *d, W cerFile, W keyFile, W keyPassword, W outXmlFile)
+{
+    const char *out = arg(outXmlFile);
+    char msg[600], t[20], noCert[64], noCertSat[64], rfcPac[256], pacName[256], from[20], to[20], uuid[37];
+    unsigned char r[16], *der = NULL;
+    X509 *x, *px = NULL;
+    EVP_PKEY *k, *pk = NULL;
+    char *cad = NULL, *tcad = NULL, *sello = NULL, *selloSat = NULL, *cert = NULL;
+    size_t len;
+    int code = 0;
+    for (int i = 1; i <= 21; i++)
+        slot(d, i, "");
+    const char *err = load_csd(arg(cerFile), arg(keyFile), arg(keyPassword), &x, &k, msg);
+    if (err) {
+        code = fail(d, err, msg);
+        goto done;
+    }
+    FILE *f = fopen("pac.cer", "rb");
+    px = f ? d2i_X509_fp(f, NULL) : NULL;
+    if (f)
+        fclose(f);
+    f = fopen("pac.pem", "r");
+    pk = f ? PEM_read_PrivateKey(f, NULL, NULL, NULL) : NULL;
+    if (f)
+        fclose(f);
+    if (!px || !pk) {
+        code = fail(d, "ErrorPAC", "El PAC no pudo leer su certificado pac.cer o su llave pac.pem");
+        goto done;
+    }
+
+    if (!*get(d->root, "Fecha") || !strcmp(get(d->root, "Fecha"), "%cb_date"))
+        set(d->root, "Fecha", now(t));
+    serial(x, noCert);
+    set(d->root, "NoCertificado", noCert);
+    int n = i2d_X509(x, &der);
+    cert = b64(der, n);
+    set(d->root, "Certificado", cert);
+    f = open_memstream(&cad, &len);
+    fputc('|', f);
+    cadena(f, d->root);
+    fputs("||", f);
+    fclose(f);
+    if (!(sello = sign(k, cad))) {
+        code = fail(d, "ErrorSello", "No se pudo sellar el comprobante con la llave privada");
+        goto done;
+    }
+    set(d->root, "Sello", sello);
+    logline(d->log, "Comprobante sellado con el certificado %s", noCert);
+
+    RAND_bytes(r, sizeof r);
+    r[6] = (r[6] & 0x0F) | 0x40;
+    r[8] = (r[8] & 0x3F) | 0x80;
+    snprintf(uuid, sizeof uuid, "%02X%02X%02X%02X-%02X%02X-%02X%02X-%02X%02X-%02X%02X%02X%02X%02X%02X", r[0], r[1],
+        r[2], r[3], r[4], r[5], r[6], r[7], r[8], r[9], r[10], r[11], r[12], r[13], r[14], r[15]);
+    serial(px, noCertSat);
+    subject(px, NID_x500UniqueIdentifier, rfcPac);
+    subject(px, NID_commonName, pacName);
+    now(t);
+    f = open_memstream(&tcad, &len);
+    fprintf(f, "||1.1|%s|%s|%s|%s|%s||", uuid, t, rfcPac, sello, noCertSat);
+    fclose(f);
+    if (!(selloSat = sign(pk, tcad))) {
+        code = fail(d, "ErrorPAC", "El PAC no pudo firmar el timbre");
+        goto done;
+    }
+    Node *tfd = add(complemento(d), "tfd:TimbreFiscalDigital", 9);
+    set(tfd, "Version", "1.1");
+    set(tfd, "UUID", uuid);
+    set(tfd, "FechaTimbrado", t);
+    set(tfd, "RfcProvCertif", rfcPac);
+    set(tfd, "SelloCFD", sello);
+    set(tfd, "NoCertificadoSAT", noCertSat);
+    set(tfd, "SelloSAT", selloSat);
+
+    if (!(f = fopen(out, "w"))) {
+        snprintf(msg, sizeof msg, "No se pudo escribir el archivo '%s'", out);
+        code = fail(d, "ErrorArchivo", msg);
+        goto done;
+    }
+    fputs("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n", f);
+    write_node(f, d->root, 0);
+    fclose(f);
+    Node *em = kid(d->root, "cfdi:Emisor"), *re = kid(d->root, "cfdi:Receptor");
+    if ((f = fopen("cfdi.txt", "a"))) {
+        fprintf(f, "%s|%s|%s|%s|Vigente\n", uuid, get(em, "Rfc"), get(re, "Rfc"), get(d->root, "Total"));
+        fclose(f);
+    }
+    logline(d->log, "Timbrado por %s con UUID %s; escrito en %s", rfcPac, uuid, out);
+
+    validity(X509_get0_notBefore(x), from);
+    validity(X509_get0_notAfter(x), to);
+    const char *vals[22] = {NULL, "OK", "", noCert, sello, cad, noCertSat, selloSat, tcad, uuid, t, from, to,
+        d->pacUser, "", "VirtualXML stand-in 1.0", get(d->root, "Fecha"), "", pacName, "1", rfcPac, ""};
+    for (int i = 1; i <= 21; i++)
+        slot(d, i, vals[i]);
+done:
+    X509_free(x), X509_free(px), EVP_PKEY_free(k), EVP_PKEY_free(pk);
+    OPENSSL_free(der);
+    free(cad), free(tcad), free(sello), free(selloSat), free(cert);
+    return code;
+}
+
+const unsigned short *VirtualXML_GetValue(Doc *d, int i)
+{
+    if (i < 1 || i > 21)
+        return NULL;
+    free(d->wslot[i]);
+    return d->wslot[i] = u16(d->slot[i]);
+}
+
+void VirtualXML_Free(Doc *d)
+{
+    drop(d->root);
+    for (int i = 0; i < 22; i++)
+        free(d->slot[i]), free(d->wslot[i]);
+    free(d->log), free(d->pacUser), free(d);
+}
