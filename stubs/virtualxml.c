@@ -463,6 +463,234 @@ void VirtualXML_AddTraslado_cfdi40(Doc *d, W Impuesto, W TipoFactor, W TasaOCuot
         "Impuesto TipoFactor TasaOCuota Importe Base", v);
 }
 
+/* ---- Nómina 1.2 ---- */
+
+static Node *nomina(Doc *d) { return one(complemento(d), "nomina12:Nomina", 0); }
+
+void VirtualXML_SetNomina12(Doc *d, W TipoNomina, W FechaPago, W FechaInicialPago, W FechaFinalPago,
+    W NumDiasPagados, W TotalPercepciones, W TotalDeducciones, W TotalOtrosPagos)
+{
+    W v[] = {TipoNomina, FechaPago, FechaInicialPago, FechaFinalPago, NumDiasPagados, TotalPercepciones,
+        TotalDeducciones, TotalOtrosPagos};
+    set(nomina(d), "Version", "1.2");
+    attrs(nomina(d), "TipoNomina FechaPago FechaInicialPago FechaFinalPago NumDiasPagados TotalPercepciones "
+        "TotalDeducciones TotalOtrosPagos", v);
+}
+
+void VirtualXML_Nomina12SetEmisor(Doc *d, W Curp, W RegistroPatronal, W RfcPatronOrigen, W OrigenRecurso,
+    W MontoRecursoPropio)
+{
+    W v[] = {Curp, RegistroPatronal, RfcPatronOrigen, OrigenRecurso, MontoRecursoPropio};
+    Node *e = one(nomina(d), "nomina12:Emisor", 1);
+    attrs(e, "Curp RegistroPatronal RfcPatronOrigen", v);
+    opt(e, "nomina12:EntidadSNCF", 0, "OrigenRecurso MontoRecursoPropio", v + 3);
+}
+
+void VirtualXML_Nomina12SetReceptor(Doc *d, W Curp, W NumSeguridadSocial, W FechaInicioRelLaboral, W Antiguedad,
+    W TipoContrato, W Sindicalizado, W TipoJornada, W TipoRegimen, W NumEmpleado, W Departamento, W Puesto,
+    W RiesgoPuesto, W PeriodicidadPago, W Banco, W CuentaBancaria, W SalarioBaseCotApor, W SalarioDiarioIntegrado,
+    W ClaveEntFed)
+{
+    W v[] = {Curp, NumSeguridadSocial, FechaInicioRelLaboral, Antiguedad, TipoContrato, Sindicalizado, TipoJornada,
+        TipoRegimen, NumEmpleado, Departamento, Puesto, RiesgoPuesto, PeriodicidadPago, Banco, CuentaBancaria,
+        SalarioBaseCotApor, SalarioDiarioIntegrado, ClaveEntFed};
+    attrs(one(nomina(d), "nomina12:Receptor", 2), "Curp NumSeguridadSocial FechaInicioRelLaboral Antigüedad "
+        "TipoContrato Sindicalizado TipoJornada TipoRegimen NumEmpleado Departamento Puesto RiesgoPuesto "
+        "PeriodicidadPago Banco CuentaBancaria SalarioBaseCotApor SalarioDiarioIntegrado ClaveEntFed", v);
+}
+
+void VirtualXML_Nomina12SetPercepciones(Doc *d, W TotalSueldos, W TotalSeparacionIndemnizacion,
+    W TotalJubilacionPensionRetiro, W TotalGravado, W TotalExento)
+{
+    W v[] = {TotalSueldos, TotalSeparacionIndemnizacion, TotalJubilacionPensionRetiro, TotalGravado, TotalExento};
+    attrs(one(nomina(d), "nomina12:Percepciones", 3),
+        "TotalSueldos TotalSeparacionIndemnizacion TotalJubilacionPensionRetiro TotalGravado TotalExento", v);
+}
+
+void VirtualXML_Nomina12AddPercepcion(Doc *d, W TipoPercepcion, W Clave, W Concepto, W ImporteGravado,
+    W ImporteExento, W ValorMercado, W PrecioAlOtorgarse, W Dias, W TipoHoras, W HorasExtra, W ImportePagado)
+{
+    W v[] = {TipoPercepcion, Clave, Concepto, ImporteGravado, ImporteExento, ValorMercado, PrecioAlOtorgarse, Dias,
+        TipoHoras, HorasExtra, ImportePagado};
+    Node *p = el(one(nomina(d), "nomina12:Percepciones", 3), "nomina12:Percepcion", 0,
+        "TipoPercepcion Clave Concepto ImporteGravado ImporteExento", v);
+    opt(p, "nomina12:AccionesOTitulos", 1, "ValorMercado PrecioAlOtorgarse", v + 5);
+    opt(p, "nomina12:HorasExtra", 2, "Dias TipoHoras HorasExtra ImportePagado", v + 7);
+}
+
+void VirtualXML_Nomina12SetDeducciones(Doc *d, W TotalOtrasDeducciones, W TotalImpuestosRetenidos)
+{
+    W v[] = {TotalOtrasDeducciones, TotalImpuestosRetenidos};
+    attrs(one(nomina(d), "nomina12:Deducciones", 4), "TotalOtrasDeducciones TotalImpuestosRetenidos", v);
+}
+
+void VirtualXML_Nomina12AddDeduccion(Doc *d, W TipoDeduccion, W Clave, W Concepto, W Importe)
+{
+    W v[] = {TipoDeduccion, Clave, Concepto, Importe};
+    el(one(nomina(d), "nomina12:Deducciones", 4), "nomina12:Deduccion", 0, "TipoDeduccion Clave Concepto Importe", v);
+}
+
+void VirtualXML_Nomina12AddOtroPago(Doc *d, W TipoOtroPago, W Clave, W Concepto, W Importe, W SaldoAFavor, W Anio,
+    W RemanenteSalFav, W SubsidioCausado)
+{
+    W v[] = {TipoOtroPago, Clave, Concepto, Importe, SaldoAFavor, Anio, RemanenteSalFav, SubsidioCausado};
+    Node *o = el(one(nomina(d), "nomina12:OtrosPagos", 5), "nomina12:OtroPago", 0,
+        "TipoOtroPago Clave Concepto Importe", v);
+    opt(o, "nomina12:SubsidioAlEmpleo", 1, "SubsidioCausado", v + 7);
+    opt(o, "nomina12:CompensacionSaldosAFavor", 2, "SaldoAFavor Año RemanenteSalFav", v + 4);
+}
+
+/* ---- Pagos 2.0 ---- */
+
+static Node *pagos(Doc *d) { return one(complemento(d), "pago20:Pagos", 0); }
+static Node *pago(Doc *d) { return kid(pagos(d), "pago20:Pago"); }
+
+void VirtualXML_SetPagos20(Doc *d, W TotalRetencionesIVA, W TotalRetencionesISR, W TotalRetencionesIEPS,
+    W TotalTrasladosBaseIVA16, W TotalTrasladosImpuestoIVA16, W TotalTrasladosBaseIVA8, W TotalTrasladosImpuestoIVA8,
+    W TotalTrasladosBaseIVA0, W TotalTrasladosImpuestoIVA0, W TotalTrasladosBaseIVAExento, W MontoTotalPagos)
+{
+    W v[] = {TotalRetencionesIVA, TotalRetencionesISR, TotalRetencionesIEPS, TotalTrasladosBaseIVA16,
+        TotalTrasladosImpuestoIVA16, TotalTrasladosBaseIVA8, TotalTrasladosImpuestoIVA8, TotalTrasladosBaseIVA0,
+        TotalTrasladosImpuestoIVA0, TotalTrasladosBaseIVAExento, MontoTotalPagos};
+    set(pagos(d), "Version", "2.0");
+    attrs(one(pagos(d), "pago20:Totales", 1), "TotalRetencionesIVA TotalRetencionesISR TotalRetencionesIEPS "
+        "TotalTrasladosBaseIVA16 TotalTrasladosImpuestoIVA16 TotalTrasladosBaseIVA8 TotalTrasladosImpuestoIVA8 "
+        "TotalTrasladosBaseIVA0 TotalTrasladosImpuestoIVA0 TotalTrasladosBaseIVAExento MontoTotalPagos", v);
+}
+
+void VirtualXML_Pagos20AddPago(Doc *d, W FechaPago, W FormaDePagoP, W MonedaP, W TipoCambioP, W Monto,
+    W NumOperacion, W RfcEmisorCtaOrd, W NomBancoOrdExt, W CtaOrdenante, W RfcEmisorCtaBen, W CtaBeneficiario,
+    W TipoCadPago, W CertPago, W CadPago, W SelloPago)
+{
+    W v[] = {FechaPago, FormaDePagoP, MonedaP, TipoCambioP, Monto, NumOperacion, RfcEmisorCtaOrd, NomBancoOrdExt,
+        CtaOrdenante, RfcEmisorCtaBen, CtaBeneficiario, TipoCadPago, CertPago, CadPago, SelloPago};
+    el(pagos(d), "pago20:Pago", 2, "FechaPago FormaDePagoP MonedaP TipoCambioP Monto NumOperacion RfcEmisorCtaOrd "
+        "NomBancoOrdExt CtaOrdenante RfcEmisorCtaBen CtaBeneficiario TipoCadPago CertPago CadPago SelloPago", v);
+}
+
+void VirtualXML_Pagos20AddPagoDoctoRelacionado(Doc *d, W IdDocumento, W Serie, W Folio, W MonedaDR,
+    W EquivalenciaDR, W NumParcialidad, W ImpSaldoAnt, W ImpPagado, W ImpSaldoInsoluto, W ObjetoImpDR)
+{
+    W v[] = {IdDocumento, Serie, Folio, MonedaDR, EquivalenciaDR, NumParcialidad, ImpSaldoAnt, ImpPagado,
+        ImpSaldoInsoluto, ObjetoImpDR};
+    el(pago(d), "pago20:DoctoRelacionado", 1, "IdDocumento Serie Folio MonedaDR EquivalenciaDR NumParcialidad "
+        "ImpSaldoAnt ImpPagado ImpSaldoInsoluto ObjetoImpDR", v);
+}
+
+void VirtualXML_Pagos20AddPagoDoctoRelacionadoTrasladoDR(Doc *d, W BaseDR, W ImpuestoDR, W TipoFactorDR,
+    W TasaOCuotaDR, W ImporteDR)
+{
+    W v[] = {BaseDR, ImpuestoDR, TipoFactorDR, TasaOCuotaDR, ImporteDR};
+    Node *dr = kid(pago(d), "pago20:DoctoRelacionado");
+    el(one(one(dr, "pago20:ImpuestosDR", 1), "pago20:TrasladosDR", 2), "pago20:TrasladoDR", 0,
+        "BaseDR ImpuestoDR TipoFactorDR TasaOCuotaDR ImporteDR", v);
+}
+
+void VirtualXML_Pagos20AddPagoImpuestosPTrasladoP(Doc *d, W BaseP, W ImpuestoP, W TipoFactorP, W TasaOCuotaP,
+    W ImporteP)
+{
+    W v[] = {BaseP, ImpuestoP, TipoFactorP, TasaOCuotaP, ImporteP};
+    el(one(one(pago(d), "pago20:ImpuestosP", 2), "pago20:TrasladosP", 2), "pago20:TrasladoP", 0,
+        "BaseP ImpuestoP TipoFactorP TasaOCuotaP ImporteP", v);
+}
+
+/* ---- Carta Porte 2.0 ---- */
+
+#define DOMICILIO "Calle NumeroExterior NumeroInterior Colonia Localidad Referencia Municipio Estado Pais CodigoPostal"
+
+static Node *cartaporte(Doc *d) { return one(complemento(d), "cartaporte20:CartaPorte", 0); }
+static Node *mercancias(Doc *d) { return one(cartaporte(d), "cartaporte20:Mercancias", 2); }
+static Node *figuras(Doc *d) { return one(cartaporte(d), "cartaporte20:FiguraTransporte", 3); }
+
+void VirtualXML_SetCartaPorte20(Doc *d, W TranspInternac, W EntradaSalidaMerc, W PaisOrigenDestino,
+    W ViaEntradaSalida, W TotalDistRec)
+{
+    W v[] = {TranspInternac, EntradaSalidaMerc, PaisOrigenDestino, ViaEntradaSalida, TotalDistRec};
+    set(cartaporte(d), "Version", "2.0");
+    attrs(cartaporte(d), "TranspInternac EntradaSalidaMerc PaisOrigenDestino ViaEntradaSalida TotalDistRec", v);
+}
+
+void VirtualXML_CartaPorte20AddUbicacion(Doc *d, W TipoUbicacion, W IDUbicacion, W RFCRemitenteDestinatario,
+    W NombreRemitenteDestinatario, W NumRegIdTrib, W ResidenciaFiscal, W NumEstacion, W NombreEstacion,
+    W NavegacionTrafico, W FechaHoraSalidaLlegada, W TipoEstacion, W DistanciaRecorrida, W Calle, W NumeroExterior,
+    W NumeroInterior, W Colonia, W Localidad, W Referencia, W Municipio, W Estado, W Pais, W CodigoPostal)
+{
+    W v[] = {TipoUbicacion, IDUbicacion, RFCRemitenteDestinatario, NombreRemitenteDestinatario, NumRegIdTrib,
+        ResidenciaFiscal, NumEstacion, NombreEstacion, NavegacionTrafico, FechaHoraSalidaLlegada, TipoEstacion,
+        DistanciaRecorrida, Calle, NumeroExterior, NumeroInterior, Colonia, Localidad, Referencia, Municipio, Estado,
+        Pais, CodigoPostal};
+    Node *u = el(one(cartaporte(d), "cartaporte20:Ubicaciones", 1), "cartaporte20:Ubicacion", 0,
+        "TipoUbicacion IDUbicacion RFCRemitenteDestinatario NombreRemitenteDestinatario NumRegIdTrib "
+        "ResidenciaFiscal NumEstacion NombreEstacion NavegacionTrafico FechaHoraSalidaLlegada TipoEstacion "
+        "DistanciaRecorrida", v);
+    opt(u, "cartaporte20:Domicilio", 0, DOMICILIO, v + 12);
+}
+
+void VirtualXML_CartaPorte20SetMercancias(Doc *d, W PesoBrutoTotal, W UnidadPeso, W PesoNetoTotal,
+    W NumTotalMercancias, W CargoPorTasacion)
+{
+    W v[] = {PesoBrutoTotal, UnidadPeso, PesoNetoTotal, NumTotalMercancias, CargoPorTasacion};
+    attrs(mercancias(d), "PesoBrutoTotal UnidadPeso PesoNetoTotal NumTotalMercancias CargoPorTasacion", v);
+}
+
+void VirtualXML_CartaPorte20AddMercancia(Doc *d, W BienesTransp, W ClaveSTCC, W Descripcion, W Cantidad,
+    W ClaveUnidad, W Unidad, W Dimensiones, W MaterialPeligroso, W CveMaterialPeligroso, W Embalaje,
+    W DescripEmbalaje, W PesoEnKg, W ValorMercancia, W Moneda, W FraccionArancelaria, W UUIDComercioExt,
+    W UnidadPesoMerc, W PesoBruto, W PesoNeto, W PesoTara, W NumPiezas)
+{
+    W v[] = {BienesTransp, ClaveSTCC, Descripcion, Cantidad, ClaveUnidad, Unidad, Dimensiones, MaterialPeligroso,
+        CveMaterialPeligroso, Embalaje, DescripEmbalaje, PesoEnKg, ValorMercancia, Moneda, FraccionArancelaria,
+        UUIDComercioExt, UnidadPesoMerc, PesoBruto, PesoNeto, PesoTara, NumPiezas};
+    Node *m = el(mercancias(d), "cartaporte20:Mercancia", 0, "BienesTransp ClaveSTCC Descripcion Cantidad "
+        "ClaveUnidad Unidad Dimensiones MaterialPeligroso CveMaterialPeligroso Embalaje DescripEmbalaje PesoEnKg "
+        "ValorMercancia Moneda FraccionArancelaria UUIDComercioExt", v);
+    opt(m, "cartaporte20:DetalleMercancia", 2, "UnidadPesoMerc PesoBruto PesoNeto PesoTara NumPiezas", v + 16);
+}
+
+void VirtualXML_CartaPorte20AddMercanciaCantidadTransporta(Doc *d, W Cantidad, W IDOrigen, W IDDestino,
+    W CvesTransporte)
+{
+    W v[] = {Cantidad, IDOrigen, IDDestino, CvesTransporte};
+    el(kid(mercancias(d), "cartaporte20:Mercancia"), "cartaporte20:CantidadTransporta", 1,
+        "Cantidad IDOrigen IDDestino CvesTransporte", v);
+}
+
+void VirtualXML_CartaPorte20SetMercanciasAutotransporte(Doc *d, W PermSCT, W NumPermisoSCT, W ConfigVehicular,
+    W PlacaVM, W AnioModeloVM, W AseguraRespCivil, W PolizaRespCivil, W AseguraMedAmbiente, W PolizaMedAmbiente,
+    W AseguraCarga, W PolizaCarga, W PrimaSeguro, W SubTipoRem, W Placa, W SubTipoRem2, W Placa2)
+{
+    W v[] = {PermSCT, NumPermisoSCT, ConfigVehicular, PlacaVM, AnioModeloVM, AseguraRespCivil, PolizaRespCivil,
+        AseguraMedAmbiente, PolizaMedAmbiente, AseguraCarga, PolizaCarga, PrimaSeguro, SubTipoRem, Placa,
+        SubTipoRem2, Placa2};
+    Node *a = one(mercancias(d), "cartaporte20:Autotransporte", 1);
+    attrs(a, "PermSCT NumPermisoSCT", v);
+    opt(a, "cartaporte20:IdentificacionVehicular", 1, "ConfigVehicular PlacaVM AnioModeloVM", v + 2);
+    opt(a, "cartaporte20:Seguros", 2, "AseguraRespCivil PolizaRespCivil AseguraMedAmbiente PolizaMedAmbiente "
+        "AseguraCarga PolizaCarga PrimaSeguro", v + 5);
+    for (int i = 12; i <= 14; i += 2)
+        if (*arg(v[i]) || *arg(v[i + 1]))
+            el(one(a, "cartaporte20:Remolques", 3), "cartaporte20:Remolque", 0, "SubTipoRem Placa", v + i);
+}
+
+void VirtualXML_CartaPorte20AddFiguraTransporteTiposFigura(Doc *d, W TipoFigura, W RFCFigura, W NumLicencia,
+    W NombreFigura, W NumRegIdTribFigura, W ResidenciaFiscalFigura, W ParteTransporte, W Calle, W NumeroExterior,
+    W NumeroInterior, W Colonia, W Localidad, W Referencia, W Municipio, W Estado, W Pais, W CodigoPostal)
+{
+    W v[] = {TipoFigura, RFCFigura, NumLicencia, NombreFigura, NumRegIdTribFigura, ResidenciaFiscalFigura,
+        ParteTransporte, Calle, NumeroExterior, NumeroInterior, Colonia, Localidad, Referencia, Municipio, Estado,
+        Pais, CodigoPostal};
+    Node *t = el(figuras(d), "cartaporte20:TiposFigura", 0,
+        "TipoFigura RFCFigura NumLicencia NombreFigura NumRegIdTribFigura ResidenciaFiscalFigura", v);
+    opt(t, "cartaporte20:PartesTransporte", 1, "ParteTransporte", v + 6);
+    opt(t, "cartaporte20:Domicilio", 2, DOMICILIO, v + 7);
+}
+
+void VirtualXML_CartaPorte20AddFiguraTransporteTiposFiguraPartesTransporte(Doc *d, W ParteTransporte)
+{
+    opt(kid(figuras(d), "cartaporte20:TiposFigura"), "cartaporte20:PartesTransporte", 1, "ParteTransporte",
+        &ParteTransporte);
+}
+
 static int fail(Doc *d, const char *name, const char *msg)
 {
     slot(d, 1, name);

@@ -1,10 +1,5 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
-using System.Text;
 using System.Xml.Linq;
 using Xunit;
 
@@ -12,26 +7,6 @@ namespace CSNET.Tests
 {
     public class StampTests : WindowTest
     {
-        static readonly XNamespace Cfdi = "http://www.sat.gob.mx/cfd/4";
-        static readonly XNamespace Tfd = "http://www.sat.gob.mx/TimbreFiscalDigital";
-
-        /// <summary>
-        /// Checks the 21 GetValue boxes and the written XML: its Sello verifies against its own
-        /// Certificado over slot 5's cadena, and its timbre carries slot 9's UUID.
-        /// </summary>
-        static XElement Stamped(List<(string Caption, string Text)> boxes, string xmlFile)
-        {
-            Assert.Equal(Enumerable.Range(1, 21).Select(i => string.Format("GetValue [{0}]", i)), boxes.Select(b => b.Caption));
-            Assert.Equal("OK", boxes[0].Text);
-            XElement root = XElement.Load(xmlFile);
-            var certificate = new X509Certificate2(Convert.FromBase64String((string)root.Attribute("Certificado")));
-            using (RSA rsa = certificate.GetRSAPublicKey())
-                Assert.True(rsa.VerifyData(Encoding.UTF8.GetBytes(boxes[4].Text), Convert.FromBase64String((string)root.Attribute("Sello")),
-                    HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
-            Assert.Equal(boxes[8].Text, (string)root.Descendants(Tfd + "TimbreFiscalDigital").Single().Attribute("UUID"));
-            return root;
-        }
-
         [Fact]
         public void Basico_StampsDocumentWithTwoRelationGroups()
         {

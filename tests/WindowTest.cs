@@ -4,7 +4,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Xunit;
 
 // The window's files are relative to the working folder, which is one for the whole process.
@@ -59,6 +63,26 @@ namespace CSNET.Tests
                     .Invoke(form, new object[] { form, EventArgs.Empty });
             }
             return boxes;
+        }
+
+        protected static readonly XNamespace Cfdi = "http://www.sat.gob.mx/cfd/4";
+        protected static readonly XNamespace Tfd = "http://www.sat.gob.mx/TimbreFiscalDigital";
+
+        /// <summary>
+        /// Checks the 21 GetValue boxes and the written XML: its Sello verifies against its own
+        /// Certificado over slot 5's cadena, and its timbre carries slot 9's UUID.
+        /// </summary>
+        protected static XElement Stamped(List<(string Caption, string Text)> boxes, string xmlFile)
+        {
+            Assert.Equal(Enumerable.Range(1, 21).Select(i => string.Format("GetValue [{0}]", i)), boxes.Select(b => b.Caption));
+            Assert.Equal("OK", boxes[0].Text);
+            XElement root = XElement.Load(xmlFile);
+            var certificate = new X509Certificate2(Convert.FromBase64String((string)root.Attribute("Certificado")));
+            using (RSA rsa = certificate.GetRSAPublicKey())
+                Assert.True(rsa.VerifyData(Encoding.UTF8.GetBytes(boxes[4].Text), Convert.FromBase64String((string)root.Attribute("Sello")),
+                    HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+            Assert.Equal(boxes[8].Text, (string)root.Descendants(Tfd + "TimbreFiscalDigital").Single().Attribute("UUID"));
+            return root;
         }
 
         /// <summary>Encrypts the CSD's key anew with another password than the window passes.</summary>
