@@ -1,15 +1,18 @@
 /*
- * Stand-in for the native CFDI 4.0 library VirtualXML and for the PAC that stamps behind it,
- * which can't be had here. Built into libVirtualXML.so beside CSNET.exe (stubs.targets).
+ * Stand-in for the native CFDI 4.0 library VirtualXML and for the PAC's and SAT's services
+ * behind it, which can't be had here. Built into libVirtualXML.so beside CSNET.exe (stubs.targets).
  *
  * It builds the document as an XML tree from the calls, seals it with the taxpayer's CSD
  * (RSA SHA-256 over the cadena original), stamps it as a stand-in PAC with its own certificate
  * and key (pac.cer and pac.pem in the working folder), records the stamped document in
- * cfdi.txt and writes the XML. Strings come and go as UTF-16; an empty one means "absent".
+ * cfdi.txt and writes the XML. The services (cancel, status, fiscal data) answer from the
+ * records cfdi.txt and padron.txt in the working folder, which stand in for the PAC's and the
+ * SAT's. Strings come and go as UTF-16; an empty one means "absent".
  */
 #include <stdarg.h>
 #include <stdio.h>
 #include <stdlib.h>
+#include <strings.h>
 #include <string.h>
 #include <time.h>
 #include <openssl/evp.h>
@@ -817,4 +820,198 @@ void VirtualXML_Free(Doc *d)
     for (int i = 0; i < 22; i++)
         free(d->slot[i]), free(d->wslot[i]);
     free(d->log), free(d->pacUser), free(d);
+}
+
+/* ---- services: the stand-in's records stand in for the PAC's and the SAT's ---- */
+
+typedef struct {
+    char *f[5];
+} Rec;
+
+/* The lines of a record file that have the given number of '|'-separated fields; NULL when it
+   can't be read. */
+static Rec *records(const char *path, int fields, int *n)
+{
+    FILE *f = fopen(path, "r");
+    if (!f)
+        return NULL;
+    Rec *r = malloc(sizeof *r);
+    char buf[1024];
+    *n = 0;
+    while (fgets(buf, sizeof buf, f)) {
+        buf[strcspn(buf, "\r\n")] = 0;
+        Rec x = {{strdup(buf)}};
+        int k = 1;
+        for (char *p = x.f[0]; k < 5 && (p = strchr(p, '|')); k++)
+            *p++ = 0, x.f[k] = p;
+        if (k != fields) {
+            free(x.f[0]);
+            continue;
+        }
+        r = realloc(r, (*n + 1) * sizeof *r);
+        r[(*n)++] = x;
+    }
+    fclose(f);
+    return r;
+}
+
+static void forget(Rec *r, int n)
+{
+    for (int i = 0; r && i < n; i++)
+        free(r[i].f[0]);
+    free(r);
+}
+
+/* Starts a service call's log afresh */
+static const char *fresh(W log)
+{
+    const char *path = arg(log);
+    FILE *f = fopen(path, "w");
+    if (f)
+        fclose(f);
+    return path;
+}
+
+/* Writes the call's INI and returns its code */
+static int result(W ini, int code, const char *body)
+{
+    FILE *f = fopen(arg(ini), "w");
+    if (f) {
+        fprintf(f, "[Resultado]\nEXITCODE=%d\n%s", code, body);
+        fclose(f);
+    }
+    return code;
+}
+
+/* Loads the CSD that a service call is given; logs what failed */
+static int csd_loads(W cer, W key, W keyPassword, const char *log)
+{
+    X509 *x;
+    EVP_PKEY *k;
+    char msg[600];
+    const char *err = load_csd(arg(cer), arg(key), arg(keyPassword), &x, &k, msg);
+    if (err)
+        logline(log, "%s: %s", err, msg);
+    X509_free(x), EVP_PKEY_free(k);
+    return !err;
+}
+
+int VirtualXML_CancelaCFDI2022SSL(W user, W rfcEmisor, W motivo, W uuid, W folioSustitucion, W cer, W key,
+    W keyPassword, W serverMode, W outIni, W outLog)
+{
+    const char *log = fresh(outLog), *id = arg(uuid), *emisor = arg(rfcEmisor);
+    char body[512] = "";
+    int n = 0, i = 0, code;
+    Rec *r = NULL;
+    logline(log, "Cancelacion del UUID %s del emisor %s, motivo %s", id, emisor, arg(motivo));
+    if (!csd_loads(cer, key, keyPassword, log))
+        code = -1;
+    else if (!(r = records("cfdi.txt", 5, &n))) {
+        logline(log, "No se pueden leer los registros cfdi.txt");
+        code = -3;
+    } else {
+        while (i < n && strcasecmp(r[i].f[0], id))
+            i++;
+        code = i == n ? 205 : strcmp(r[i].f[1], emisor) ? 203 : !strcmp(r[i].f[4], "Cancelado") ? 202 : 201;
+        if (code == 201) {
+            r[i].f[4] = "Cancelado";
+            FILE *f = fopen("cfdi.txt", "w");
+            for (int j = 0; f && j < n; j++)
+                fprintf(f, "%s|%s|%s|%s|%s\n", r[j].f[0], r[j].f[1], r[j].f[2], r[j].f[3], r[j].f[4]);
+            if (f)
+                fclose(f);
+        }
+        if (i < n)
+            snprintf(body, sizeof body, "UUID=%s\nRfcEmisor=%s\nEstado=%s\n", r[i].f[0], r[i].f[1], r[i].f[4]);
+        logline(log, code == 205 ? "El UUID no existe" : code == 203 ? "El UUID no pertenece al emisor"
+            : code == 202 ? "El UUID ya estaba cancelado" : "UUID cancelado");
+    }
+    forget(r, n);
+    return result(outIni, code, body);
+}
+
+int VirtualXML_GetStatusCFDI(W user, W rfcEmisor, W rfcReceptor, W total, W uuid, W outIni, W outLog, W reserved)
+{
+    static const char *estados[] = {"Cancelado", "EnProceso", "NoCancelable", "Vigente"};
+    const char *log = fresh(outLog), *id = arg(uuid), *emisor = arg(rfcEmisor), *receptor = arg(rfcReceptor);
+    double amount = atof(arg(total));
+    char body[512] = "";
+    int n = 0, i = 0, code = -3;
+    Rec *r = records("cfdi.txt", 5, &n);
+    logline(log, "Estado del UUID %s, emisor %s, receptor %s, total %.2f", id, emisor, receptor, amount);
+    if (!r) {
+        logline(log, "No se pueden leer los registros cfdi.txt");
+        return result(outIni, code, body);
+    }
+    while (i < n && (strcasecmp(r[i].f[0], id) || strcmp(r[i].f[1], emisor) || strcmp(r[i].f[2], receptor)
+        || atof(r[i].f[3]) < amount - 0.005 || atof(r[i].f[3]) > amount + 0.005))
+        i++;
+    if (i == n) {
+        code = -2;
+        logline(log, "No hay CFDI con esos datos");
+    } else {
+        for (int e = 0; e < 4; e++)
+            if (!strcmp(r[i].f[4], estados[e]))
+                code = e - 1;
+        snprintf(body, sizeof body, "UUID=%s\nEstado=%s\n", r[i].f[0], r[i].f[4]);
+        logline(log, "Estado: %s", r[i].f[4]);
+    }
+    forget(r, n);
+    return result(outIni, code, body);
+}
+
+/* Looks the RFC up in padron.txt: 0 found (into the INI body), -2 not registered, -3 unreadable */
+static int padron(const char *rfc, const char *log, char *body, Rec *found)
+{
+    int n, i = 0;
+    Rec *r = records("padron.txt", 4, &n);
+    if (!r) {
+        logline(log, "No se puede leer el padron padron.txt");
+        return -3;
+    }
+    while (i < n && strcasecmp(r[i].f[0], rfc))
+        i++;
+    if (i < n) {
+        snprintf(body, 1024, "RFC=%s\nNombre=%s\nRegimenFiscal=%s\nCodigoPostal=%s\n", r[i].f[0], r[i].f[1],
+            r[i].f[2], r[i].f[3]);
+        for (int k = 0; k < 4; k++)
+            found->f[k] = strdup(r[i].f[k]);
+    } else
+        logline(log, "El RFC %s no esta registrado en el padron de contribuyentes", rfc);
+    forget(r, n);
+    return i < n ? 0 : -2;
+}
+
+int VirtualXML_MicroValidaDatosFiscales(W token, W server, W rfcEmisor, W rfc, W nombre, W regimenFiscal,
+    W codigoPostal, W cer, W key, W keyPassword, W outIni, W outLog, W reserved)
+{
+    static const char *names[] = {"RFC", "Nombre", "RegimenFiscal", "CodigoPostal"};
+    const char *log = fresh(outLog), *given[] = {arg(rfc), arg(nombre), arg(regimenFiscal), arg(codigoPostal)};
+    char body[1024] = "";
+    Rec found = {{NULL}};
+    logline(log, "Validacion de %s, %s, regimen %s, CP %s", given[0], given[1], given[2], given[3]);
+    int code = !csd_loads(cer, key, keyPassword, log) ? -1 : padron(given[0], log, body, &found);
+    for (int k = 1; code >= 0 && k < 4; k++)
+        if (strcmp(given[k], found.f[k]))
+            code = 1, logline(log, "%s: se dio '%s', el registrado es '%s'", names[k], given[k], found.f[k]);
+    if (code == 0)
+        logline(log, "Los datos fiscales coinciden con el padron");
+    for (int k = 0; k < 4; k++)
+        free(found.f[k]);
+    return result(outIni, code, body);
+}
+
+int VirtualXML_MicroConsultaDatosFiscales(W token, W server, W rfcEmisor, W rfc, W cer, W key, W keyPassword,
+    W outIni, W outLog, W reserved)
+{
+    const char *log = fresh(outLog), *id = arg(rfc);
+    char body[1024] = "";
+    Rec found = {{NULL}};
+    logline(log, "Consulta de los datos fiscales de %s", id);
+    int code = !csd_loads(cer, key, keyPassword, log) ? -1 : padron(id, log, body, &found);
+    if (code == 0)
+        logline(log, "RFC registrado: %s", found.f[1]);
+    for (int k = 0; k < 4; k++)
+        free(found.f[k]);
+    return result(outIni, code, body);
 }

@@ -17,12 +17,12 @@ using Xunit;
 namespace CSNET.Tests
 {
     /// <summary>
-    /// Runs Form1's click handlers in a fresh working folder, seeded with the certificates the
-    /// build made, and reads the message boxes they show.
+    /// Runs Form1's click handlers in a fresh working folder, seeded with the certificates and
+    /// records the build laid out, and reads the message boxes they show.
     /// </summary>
     public abstract class WindowTest : IDisposable
     {
-        static readonly string[] Seed = { "CSD_EKU9003173C9.cer", "CSD_EKU9003173C9.key", "pac.cer", "pac.pem" };
+        static readonly string[] Seed = { "CSD_EKU9003173C9.cer", "CSD_EKU9003173C9.key", "pac.cer", "pac.pem", "cfdi.txt", "padron.txt" };
         readonly string home = Environment.CurrentDirectory;
         protected readonly string Folder = Path.Combine(Path.GetTempPath(), "csnet-" + Guid.NewGuid().ToString("N"));
 
