@@ -390,10 +390,10 @@ void VirtualXML_SetInformacionGlobal_cfdi40(Doc *d, W Periodicidad, W Meses, W A
     attrs(one(d->root, "cfdi:InformacionGlobal", 1), "Periodicidad Meses Año", v);
 }
 
-void VirtualXML_AddCfdiRelacionados_cfdi40(Doc *d, W TipoRelacion, W u1, W u2, W u3, W u4, W u5, W u6, W u7,
-    W u8_, W u9, W u10)
+void VirtualXML_AddCfdiRelacionados_cfdi40(Doc *d, W TipoRelacion, W UUID1, W UUID2, W UUID3, W UUID4, W UUID5,
+    W UUID6, W UUID7, W UUID8, W UUID9, W UUID10)
 {
-    W v[] = {u1, u2, u3, u4, u5, u6, u7, u8_, u9, u10};
+    W v[] = {UUID1, UUID2, UUID3, UUID4, UUID5, UUID6, UUID7, UUID8, UUID9, UUID10};
     Node *g = el(d->root, "cfdi:CfdiRelacionados", 2, "TipoRelacion", &TipoRelacion);
     for (int i = 0; i < 10; i++)
         opt(g, "cfdi:CfdiRelacionado", 0, "UUID", v + i);
