@@ -36,10 +36,11 @@ namespace CSNET.Tests
         }
 
         /// <summary>What both Carta Porte samples pass: checks the complement and that the cadena holds it.</summary>
-        static void CartaPorte(string handler, string xmlFile)
+        static XElement CartaPorte(string handler, string xmlFile)
         {
             var boxes = Click(handler);
-            XElement cartaPorte = Stamped(boxes, xmlFile).Descendants(Cp + "CartaPorte").Single();
+            XElement root = Stamped(boxes, xmlFile);
+            XElement cartaPorte = root.Descendants(Cp + "CartaPorte").Single();
             Assert.All(cartaPorte.Descendants(Cp + "Ubicacion"), u => Assert.NotNull(u.Element(Cp + "Domicilio")));
             Assert.Equal(3, cartaPorte.Descendants(Cp + "Ubicacion").Count());
             Assert.Equal(new[] { "OR101010>DE202020", "OR101010>DE202021" }, cartaPorte.Descendants(Cp + "Mercancia")
@@ -51,6 +52,7 @@ namespace CSNET.Tests
             Assert.Equal(3, figuras.Count);
             Assert.Equal(new[] { "PT01", "PT02" }, figuras[1].Elements(Cp + "PartesTransporte").Select(p => (string)p.Attribute("ParteTransporte")));
             Assert.Contains("|OR101010|", boxes[4].Text);
+            return root;
         }
 
         [Fact]
@@ -62,8 +64,8 @@ namespace CSNET.Tests
         [Fact]
         public void CartaPorteIngreso_StampsTransportComplementWithConceptoTaxesTrasladosFirst()
         {
-            CartaPorte("btnGeneraCartaPorte20Ingreso_Click", "DemoCfdi40IngresoCartaPorte20.xml");
-            XElement taxes = XElement.Load("DemoCfdi40IngresoCartaPorte20.xml").Descendants(Cfdi + "Concepto").Single().Element(Cfdi + "Impuestos");
+            XElement root = CartaPorte("btnGeneraCartaPorte20Ingreso_Click", "DemoCfdi40IngresoCartaPorte20.xml");
+            XElement taxes = root.Descendants(Cfdi + "Concepto").Single().Element(Cfdi + "Impuestos");
             Assert.Equal(new[] { "Traslados", "Retenciones" }, taxes.Elements().Select(e => e.Name.LocalName));
         }
     }
